@@ -1,0 +1,94 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using RenderHeads.Media.AVProVideo;
+
+#region PlayVideo_Info
+
+#region json
+/// <summary>
+/// Serializable so these groups can be filled in from the Unity inspector.
+/// </summary>
+[System.Serializable]
+public class GroupInfo
+{
+    public DisplayUGUI mainPlayer;
+    public GameObject PlayPage;
+    public GameObject Player_Btn;
+    public GameObject Pause_Btn;
+    public Text PlayMovieName;
+}
+
+#endregion
+
+#region Movie_Class
+
+#region Json
+//json
+[System.Serializable]
+public class DataInfo
+{
+    public string Title;
+    /// <summary>
+    /// Starts with one null element, not empty, so J_Info[0] is null until real data is assigned.
+    /// </summary>
+    public JsonInfo[] J_Info = new JsonInfo[1];
+}
+
+[System.Serializable]
+public class JsonInfo
+{
+    public string Main;
+    public List<Movie_Class> M_Class = new List<Movie_Class>();
+}
+
+[System.Serializable]
+public class Movie_Class
+{
+    public string title;
+    public string ImagePath;
+    public string urlPath;
+}
+#endregion
+
+#region Video_pos
+[System.Serializable]
+public class MoviePos
+{
+    public List<Transform> Group_pos = new List<Transform>();
+}
+#endregion
+#endregion
+
+#region Player
+
+[System.Serializable]
+public class PlayerAvPro
+{
+    public Transform[] AvProMedia;
+}
+#endregion
+
+#region MyRegion
+[System.Serializable]
+public class AVProClass
+{
+    public List<AvProGroup> avproGroup = new List<AvProGroup>();
+}
+
+[System.Serializable]
+public class AvProGroup
+{
+    public List<MediaPlayer> _media = new List<MediaPlayer>();
+}
+#endregion
+
+#region MainBtn
+[System.Serializable]
+public class MainButtonGroup
+{
+    public List<GameObject> _button = new List<GameObject>();
+}
+#endregion
+
+#endregion
