@@ -49,6 +49,40 @@ public class Movie_Class
     public string ImagePath;
     public string urlPath;
 }
+
+/// <summary>
+/// The list as it arrives over MQTT or from Video_Info.json; GroupCtrl copies it into DataInfo.
+/// </summary>
+[System.Serializable]
+public class ClassData
+{
+    public string Title;
+    public List<Class_Info> Datas = new List<Class_Info>();
+}
+
+[System.Serializable]
+public class Class_Info
+{
+    public string Main;
+    public List<Media_Info> medias = new List<Media_Info>();
+}
+
+[System.Serializable]
+public class Media_Info
+{
+    public string title;
+    public string thumbnail;
+    public string url;
+}
+
+/// <summary>
+/// The control message: mode "0" is one screen, "1" three columns.
+/// </summary>
+[System.Serializable]
+public class Mode_Info
+{
+    public string mode;
+}
 #endregion
 
 #region Video_pos

@@ -18,6 +18,8 @@ public class LocalSetting
     /// </summary>
     public Vector2 MainButtonSize = new Vector2(265.0f, 85.7f);
     public Vector2 MainButtonSize_One = new Vector2(370.0f, 115f);
+    public string MqttServer = "tcp://203.0.113.20:1883";
+    public string WebServiceUrl = "http://203.0.113.10:8288/dice/newstart";
     
     private const string XML_PATH = "localSetting.xml";
     private static LocalSetting _defaultInstance;

@@ -24,7 +24,7 @@ public class MqttHelper : MonoBehaviour
 	{
         instance = this;
         // A new GUID client id each run, so two walls never share one client id.
-        _client = MqttClientFactory.CreateClient("tcp://203.0.113.20:1883", System.Guid.NewGuid().ToString(), "MQTT_USERNAME", "MQTT_PASSWORD", null);
+        _client = MqttClientFactory.CreateClient(LocalSetting.Default.MqttServer, System.Guid.NewGuid().ToString(), "MQTT_USERNAME", "MQTT_PASSWORD", null);
         _client.Connected += _client_Connected;
         _client.ConnectionLost += new ConnectionDelegate(_client_ConnectionLost);
         _client.PublishArrived += _client_PublishArrived;

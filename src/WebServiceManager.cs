@@ -20,7 +20,7 @@ public class WebServiceManager : MonoBehaviour
     /// </summary>
     public void GetPlayerInfo()
     {
-        HTTPRequest request = new HTTPRequest(new Uri("http://203.0.113.10:8288/dice/newstart"), HTTPMethods.Get,
+        HTTPRequest request = new HTTPRequest(new Uri(LocalSetting.Default.WebServiceUrl), HTTPMethods.Get,
             OnGetRandomInfo);
         request.Send();
     }
@@ -82,6 +82,7 @@ public class WebServiceManager : MonoBehaviour
         list = JsonConvert.DeserializeObject<ClassData>(Json_String);
         // Yielding a plain object only waits one frame before GroupCtrl starts.
         yield return list;
+        MqttHelper.instance.list = list;
         GroupCtrl.instance.Startinitialization();
         yield return new WaitForSeconds(0.1f);
     }
