@@ -51,9 +51,7 @@ public static class Program
         Transform one = g.OneMod_Obj.transform;
         g.mainMovie = Add<DisplayUGUI>("mainMovie", one);
         g.mainMovie._mediaPlayer = g.mm;
-        g.PlayPage = Obj("PlayPage", one);
-        g.PlayPage.AddComponent<Image>();
-        g.PlayPage.SetActive(false);
+        g.PlayPage = Page(one);
         g.Play_Btn = Obj("Play_Btn", g.PlayPage.transform);
         g.Pause_Btn = Obj("Pause_Btn", g.PlayPage.transform);
         g.MovieTitle_One = Add<Text>("MovieTitle", g.PlayPage.transform);
@@ -84,9 +82,7 @@ public static class Program
             GroupInfo info = new GroupInfo();
             info.mainPlayer = Add<DisplayUGUI>("mainPlayer", column);
             info.mainPlayer._mediaPlayer = g.mm;
-            info.PlayPage = Obj("PlayPage", column);
-            info.PlayPage.AddComponent<Image>();
-            info.PlayPage.SetActive(false);
+            info.PlayPage = Page(column);
             info.Player_Btn = Obj("Player_Btn", info.PlayPage.transform);
             info.Pause_Btn = Obj("Pause_Btn", info.PlayPage.transform);
             info.PlayMovieName = Add<Text>("PlayMovieName", info.PlayPage.transform);
@@ -138,6 +134,15 @@ public static class Program
         Add<Text>("After", titles);
         Add<Text>("Before", titles);
         return card;
+    }
+
+    /// <summary>A play page, closed until a card is clicked.</summary>
+    private static GameObject Page(Transform parent)
+    {
+        GameObject page = Obj("PlayPage", parent);
+        page.AddComponent<Image>();
+        page.SetActive(false);
+        return page;
     }
 
     private static MoiveBar_Ctrl Bar(Transform parent)

@@ -149,6 +149,7 @@ public class WallTests : IDisposable
         }
         Assert.Equal("Wall", g.D_Info.Title);
         Assert.Equal("Hill_Farms", g.D_Info.J_Info[1].M_Class[3].title);
+        Assert.Equal(340, M_MainTitle_Ctrl.instance.M_Image.sizeDelta.x);
         Assert.False(g.Loading_Obj.activeSelf);
 
         Transform[] oldCards = g.moviePos[0].Group_pos.SelectMany(Children).ToArray();
