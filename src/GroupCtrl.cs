@@ -205,10 +205,14 @@ public class GroupCtrl : MonoBehaviour
                 WWW web_Image = new WWW(D_Info.J_Info[i].M_Class[j].ImagePath); 
                 yield return web_Image;
                 Texture2D picture = web_Image.texture;
-                // A failed download leaves no texture, so Create here would throw and stop the
-                // rest of the build.
-                Sprite sp = Sprite.Create(picture, new Rect(0, 0, picture.width, picture.height), new Vector2(0.8f, 0.8f), 100f);
-                Video_Image.transform.GetChild(0).GetComponent<Image>().sprite = sp;
+                web_Image.Dispose();
+                // A failed download leaves no texture; the card then keeps its image and the build
+                // goes on.
+                if (picture != null)
+                {
+                    Sprite sp = Sprite.Create(picture, new Rect(0, 0, picture.width, picture.height), new Vector2(0.8f, 0.8f), 100f);
+                    Video_Image.transform.GetChild(0).GetComponent<Image>().sprite = sp;
+                }
                 Video_Image.GetComponentInChildren<Button>().onClick.AddListener(delegate { ClickMovie(0); });
             }
         }
@@ -283,8 +287,12 @@ public class GroupCtrl : MonoBehaviour
                     WWW web_Image = new WWW(D_Info.J_Info[i].M_Class[j].ImagePath);
                     yield return web_Image;
                     Texture2D picture = web_Image.texture;
-                    Sprite sp = Sprite.Create(picture, new Rect(0, 0, picture.width, picture.height), new Vector2(0.8f, 0.8f), 100f);
-                    Video_Image.transform.GetChild(0).GetComponent<Image>().sprite = sp;
+                    web_Image.Dispose();
+                    if (picture != null)
+                    {
+                        Sprite sp = Sprite.Create(picture, new Rect(0, 0, picture.width, picture.height), new Vector2(0.8f, 0.8f), 100f);
+                        Video_Image.transform.GetChild(0).GetComponent<Image>().sprite = sp;
+                    }
                     int _n = q;
                     Video_Image.GetComponentInChildren<Button>().onClick.AddListener(delegate { ClickMovie(_n); });
                 }

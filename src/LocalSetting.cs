@@ -87,8 +87,14 @@ public class LocalSetting
         readerSettings.DtdProcessing = DtdProcessing.Prohibit;
         readerSettings.XmlResolver = null;
         XmlReader reader = XmlReader.Create(fs, readerSettings);
-        loadSetting = x.Deserialize(reader) as LocalSetting;  // 把xml轉回原本的class型態
-        fs.Close();
+        try
+        {
+            loadSetting = x.Deserialize(reader) as LocalSetting;  // 把xml轉回原本的class型態
+        }
+        finally
+        {
+            fs.Close();
+        }
 
         // Fields absent from the file keep their field-initializer defaults, so re-saving in the
         // editor adds newly declared fields to the XML.

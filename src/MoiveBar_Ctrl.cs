@@ -16,6 +16,14 @@ public class MoiveBar_Ctrl : MonoBehaviour
     bool Check=false;
     float D_x=0;
 
+    void Start()
+    {
+        if (_bufferedSliderRect != null)
+        {
+            _bufferedSliderImage = _bufferedSliderRect.GetComponent<Image>();
+        }
+    }
+
     /// <summary>
     /// Skips the seek when the value equals the one Update just wrote, so playback updates do not
     /// seek back into the video.

@@ -11,6 +11,7 @@ public class MqttHelper : MonoBehaviour
     private IMqtt _client;
     private bool isInvoke;
     private bool isInvoke_Mode;
+    private readonly object _lock = new object();
 
     private string openTopic = "braranor/wall/class/open";
     private string controlTopic = "braranor/wall/class/control";
@@ -49,33 +50,36 @@ public class MqttHelper : MonoBehaviour
             _client.Connect(true);
         }
 
-	    // The broker callback only stores the payload and sets a flag; the list and GroupCtrl are
-	    // touched only here in the frame loop.
-	    if (isInvoke)
-	    {
-            Debug.Log(data);
-            StartCoroutine(Deserializejson(data));
-	        isInvoke = false;
-	    }
-        if (isInvoke_Mode)
+        // The broker callback only stores the payload and sets a flag; the list and GroupCtrl are
+        // touched only here in the frame loop.
+        lock (_lock)
         {
-            //mode 0= one
-            //mode 1=four
-            Debug.Log(data_Mode);
-            // StartCoroutine runs up to the first yield at once, so list_Mode is already set when
-            // it is checked below.
-            StartCoroutine(Deserializejson_Mode(data_Mode));
-            // Only "0" (one screen) and "1" (four screens) switch layout; any other value is
-            // ignored, and the flag is still cleared.
-            if (list_Mode.mode == "0")
+            if (isInvoke)
             {
-                GroupCtrl.instance.ChangeMod_One();
+                Debug.Log(data);
+                StartCoroutine(Deserializejson(data));
+                isInvoke = false;
             }
-            else if (list_Mode.mode == "1")
+            if (isInvoke_Mode)
             {
-                GroupCtrl.instance.ChangeMod();
+                //mode 0= one
+                //mode 1=four
+                Debug.Log(data_Mode);
+                // StartCoroutine runs up to the first yield at once, so list_Mode is already set when
+                // it is checked below.
+                StartCoroutine(Deserializejson_Mode(data_Mode));
+                // Only "0" (one screen) and "1" (four screens) switch layout; any other value is
+                // ignored, and the flag is still cleared.
+                if (list_Mode.mode == "0")
+                {
+                    GroupCtrl.instance.ChangeMod_One();
+                }
+                else if (list_Mode.mode == "1")
+                {
+                    GroupCtrl.instance.ChangeMod();
+                }
+                isInvoke_Mode = false;
             }
-            isInvoke_Mode = false;
         }
     }
 
@@ -83,17 +87,20 @@ public class MqttHelper : MonoBehaviour
     {
         // While an open message waits for Update, messages on both topics are dropped; a second
         // control message before Update overwrites the first.
-        if (!isInvoke)
+        lock (_lock)
         {
-            if (e.Topic == openTopic)
+            if (!isInvoke)
             {
-                data = (string)e.Payload;
-                isInvoke = true;
-            }
-            if (e.Topic == controlTopic)
-            {
-                data_Mode = (string)e.Payload;
-                isInvoke_Mode = true;
+                if (e.Topic == openTopic)
+                {
+                    data = (string)e.Payload;
+                    isInvoke = true;
+                }
+                if (e.Topic == controlTopic)
+                {
+                    data_Mode = (string)e.Payload;
+                    isInvoke_Mode = true;
+                }
             }
         }
         return true;

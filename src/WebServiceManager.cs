@@ -79,6 +79,7 @@ public class WebServiceManager : MonoBehaviour
         // Waits until the file has been read before parsing it.
         yield return wwwWeek;
         Json_String = wwwWeek.text;
+        wwwWeek.Dispose();
         list = JsonConvert.DeserializeObject<ClassData>(Json_String);
         // Yielding a plain object only waits one frame before GroupCtrl starts.
         yield return list;

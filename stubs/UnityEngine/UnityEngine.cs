@@ -348,6 +348,11 @@ namespace UnityEngine
                 return new Texture2D { width = (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19], height = (b[20] << 24) | (b[21] << 16) | (b[22] << 8) | b[23] };
             }
         }
+
+        /// <summary>The load holds nothing native here, so there is nothing to release.</summary>
+        public void Dispose()
+        {
+        }
     }
 }
 

@@ -159,6 +159,9 @@ public class WallTests : IDisposable
         Assert.Equal(new[] { "Tide|Pools" }, g.moviePos[0].Group_pos.SelectMany(Children).Select(Card));
         Assert.Equal(1, g.AVProMediaGroup[0].childCount);
         Assert.All(oldCards.Concat(oldPlayers), o => Assert.False(o));
+
+        Rebuild(() => Sender.Publish(Open, (MqttPayload)List(new[] { "Docks", "Dock_Cranes" }).Replace("thumb.png", "missing.png"), QoS.BestEfforts, false));
+        Assert.Equal(new[] { "Dock|Cranes" }, g.moviePos[0].Group_pos.SelectMany(Children).Select(Card));
     }
 
     [Fact]
