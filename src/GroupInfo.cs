@@ -5,7 +5,7 @@ using RenderHeads.Media.AVProVideo;
 
 #region PlayVideo_Info
 
-#region json
+#region Group
 /// <summary>
 /// Serializable so these groups can be filled in from the Unity inspector.
 /// </summary>
@@ -103,7 +103,7 @@ public class PlayerAvPro
 }
 #endregion
 
-#region MyRegion
+#region AVPro
 [System.Serializable]
 public class AVProClass
 {
