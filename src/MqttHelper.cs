@@ -18,7 +18,6 @@ public class MqttHelper : MonoBehaviour
     private string data;
     private string data_Mode;
     public bool FirstLoadDone;
-    private string Json_String;
     public ClassData list;
     public Mode_Info list_Mode;
 	void Start ()
@@ -27,7 +26,7 @@ public class MqttHelper : MonoBehaviour
         // A new GUID client id each run, so two walls never share one client id.
         _client = MqttClientFactory.CreateClient(LocalSetting.Default.MqttServer, System.Guid.NewGuid().ToString(), "MQTT_USERNAME", "MQTT_PASSWORD", null);
         _client.Connected += _client_Connected;
-        _client.ConnectionLost += new ConnectionDelegate(_client_ConnectionLost);
+        _client.ConnectionLost += _client_ConnectionLost;
         _client.PublishArrived += _client_PublishArrived;
 
         Debug.Log("Client connecting\n");
@@ -68,7 +67,7 @@ public class MqttHelper : MonoBehaviour
                 // StartCoroutine runs up to the first yield at once, so list_Mode is already set when
                 // it is checked below.
                 StartCoroutine(Deserializejson_Mode(data_Mode));
-                // Only "0" (one screen) and "1" (four screens) switch layout; any other value is
+                // Only "0" (one screen) and "1" (three columns) switch layout; any other value is
                 // ignored, and the flag is still cleared.
                 if (list_Mode.mode == "0")
                 {
@@ -139,8 +138,7 @@ public class MqttHelper : MonoBehaviour
 
     IEnumerator Deserializejson(string JsonValue)
     {
-        Json_String = JsonValue;
-        list = JsonConvert.DeserializeObject<ClassData>(Json_String);
+        list = JsonConvert.DeserializeObject<ClassData>(JsonValue);
         yield return new WaitForSeconds(0.1f);
         // GroupCtrl starts 0.1 s after list is replaced.
         GroupCtrl.instance.Startinitialization();
@@ -148,8 +146,7 @@ public class MqttHelper : MonoBehaviour
 
     IEnumerator Deserializejson_Mode(string JsonValue)
     {
-        Json_String = JsonValue;
-        list_Mode = JsonConvert.DeserializeObject<Mode_Info>(Json_String);
+        list_Mode = JsonConvert.DeserializeObject<Mode_Info>(JsonValue);
         yield return new WaitForSeconds(0.1f);
     }
 }
