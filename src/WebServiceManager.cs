@@ -21,10 +21,10 @@ public class WebServiceManager : MonoBehaviour
     public void GetPlayerInfo()
     {
         HTTPRequest request = new HTTPRequest(new Uri(LocalSetting.Default.WebServiceUrl), HTTPMethods.Get,
-            OnGetRandomInfo);
+            OnGetPlayerInfo);
         request.Send();
     }
-    private void OnGetRandomInfo(HTTPRequest originalRequest, HTTPResponse resp)
+    private void OnGetPlayerInfo(HTTPRequest originalRequest, HTTPResponse resp)
     {
         // Queued, processing and initial states fall through with no action.
         switch (originalRequest.State)
@@ -75,11 +75,11 @@ public class WebServiceManager : MonoBehaviour
     /// </summary>
     IEnumerator Deserializejson(string JsonValue)
     {
-        WWW wwwWeek = new WWW(Application.streamingAssetsPath + "/Video_Info.json");
+        WWW wwwJson = new WWW(Application.streamingAssetsPath + "/Video_Info.json");
         // Waits until the file has been read before parsing it.
-        yield return wwwWeek;
-        Json_String = wwwWeek.text;
-        wwwWeek.Dispose();
+        yield return wwwJson;
+        Json_String = wwwJson.text;
+        wwwJson.Dispose();
         list = JsonConvert.DeserializeObject<ClassData>(Json_String);
         // Yielding a plain object only waits one frame before GroupCtrl starts.
         yield return list;
