@@ -105,14 +105,14 @@ public class GroupCtrl : MonoBehaviour
             // new ones are made.
             yield return new WaitForEndOfFrame();
             int s = 0;
-            MqttHelper WS = MqttHelper.instance;
+            MqttHelper mqtt = MqttHelper.instance;
             D_Info = new DataInfo();
-            D_Info.J_Info = new JsonInfo[WS.list.Datas.Count];
+            D_Info.J_Info = new JsonInfo[mqtt.list.Datas.Count];
 
             for (int q = 0; q < 3; q++)
             {
-                slider_Ctrl[q].MoiveValue = new int[WS.list.Datas.Count];
-                for (int w = 0; w < WS.list.Datas.Count; w++)
+                slider_Ctrl[q].MoiveValue = new int[mqtt.list.Datas.Count];
+                for (int w = 0; w < mqtt.list.Datas.Count; w++)
                 {
                     // Adds one empty AvProGroup per category for each of the three columns;
                     // LoadInfo reads them by category index.
@@ -120,23 +120,23 @@ public class GroupCtrl : MonoBehaviour
                 }
             }
             yield return new WaitForSeconds(0.1f);
-            for (int i = 0; i < WS.list.Datas.Count; i++)
+            for (int i = 0; i < mqtt.list.Datas.Count; i++)
             {
                 if (D_Info.J_Info[i] == null)
                 {
                     D_Info.J_Info[i] = new JsonInfo();
                 }
                 s = MqttHelper.instance.list.Datas[i].medias.Count;
-                D_Info.J_Info[i].Main = WS.list.Datas[i].Main;
+                D_Info.J_Info[i].Main = mqtt.list.Datas[i].Main;
                 for (int j = 0; j < s; j++)
                 {
                     D_Info.J_Info[i].M_Class.Add(new Movie_Class());
-                    D_Info.J_Info[i].M_Class[j].title = WS.list.Datas[i].medias[j].title;
-                    D_Info.J_Info[i].M_Class[j].ImagePath = WS.list.Datas[i].medias[j].thumbnail;
-                    D_Info.J_Info[i].M_Class[j].urlPath = WS.list.Datas[i].medias[j].url;
+                    D_Info.J_Info[i].M_Class[j].title = mqtt.list.Datas[i].medias[j].title;
+                    D_Info.J_Info[i].M_Class[j].ImagePath = mqtt.list.Datas[i].medias[j].thumbnail;
+                    D_Info.J_Info[i].M_Class[j].urlPath = mqtt.list.Datas[i].medias[j].url;
                 }
             }
-            D_Info.Title = WS.list.Title;
+            D_Info.Title = mqtt.list.Title;
             yield return new WaitForSeconds(1);
             StartCoroutine(LoadInfo());
         }
@@ -293,8 +293,7 @@ public class GroupCtrl : MonoBehaviour
                         Sprite sp = Sprite.Create(picture, new Rect(0, 0, picture.width, picture.height), new Vector2(0.8f, 0.8f), 100f);
                         Video_Image.transform.GetChild(0).GetComponent<Image>().sprite = sp;
                     }
-                    int _n = q;
-                    Video_Image.GetComponentInChildren<Button>().onClick.AddListener(delegate { ClickMovie(_n); });
+                    Video_Image.GetComponentInChildren<Button>().onClick.AddListener(delegate { ClickMovie(_q); });
                 }
             }
             // Each column starts pointed at the first video of category 0, so play and exit always
@@ -374,8 +373,7 @@ public class GroupCtrl : MonoBehaviour
             PlayPage.GetComponent<Image>().sprite = PlayerPageBGImage_One[Image_Info.s];
             // Underscores are removed after the suffix is added, giving the full title as one
             // string.
-            string a = D_Info.J_Info[Image_Info.m].M_Class[Image_Info.i].title + "紀錄片";
-            MovieTitle_One.text = a.Replace("_", string.Empty);
+            MovieTitle_One.text = (D_Info.J_Info[Image_Info.m].M_Class[Image_Info.i].title + "紀錄片").Replace("_", string.Empty);
             movieBar_Ctrl_One.PlayingPlayer = mainMovie._mediaPlayer;
             PlayPage.SetActive(true);
             Play_Btn.SetActive(true);
@@ -385,8 +383,7 @@ public class GroupCtrl : MonoBehaviour
             ImageInfo Image_Info = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.GetComponentInParent<ImageInfo>();
             groupInfo[Num].mainPlayer._mediaPlayer = _avproClass[Num].avproGroup[Image_Info.m]._media[Image_Info.i];
             groupInfo[Num].PlayPage.GetComponent<Image>().sprite = PlayerPageBGImage[Image_Info.s];
-            string a = D_Info.J_Info[Image_Info.m].M_Class[Image_Info.i].title + "紀錄片";
-            groupInfo[Num].PlayMovieName.text = a.Replace("_", string.Empty);
+            groupInfo[Num].PlayMovieName.text = (D_Info.J_Info[Image_Info.m].M_Class[Image_Info.i].title + "紀錄片").Replace("_", string.Empty);
             movieBar_Ctrl[Num].PlayingPlayer = groupInfo[Num].mainPlayer._mediaPlayer;
             Debug.Log(Num);
             groupInfo[Num].PlayPage.SetActive(true);
@@ -441,7 +438,7 @@ public class GroupCtrl : MonoBehaviour
             IsOnMod = false;
             OneMod_Obj.SetActive(false);
             ThreeMod_Obj.SetActive(true);
-            MovieGroup_Pos.anchoredPosition = new Vector2(0, 0);
+            MovieGroup_Pos.anchoredPosition = Vector2.zero;
             for (int i = 0; i < 3; i++)
             {
                 groupInfo[i].PlayPage.SetActive(false);
