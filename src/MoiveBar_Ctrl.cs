@@ -12,8 +12,8 @@ public class MoiveBar_Ctrl : MonoBehaviour
     public RectTransform _bufferedSliderRect;
     public MediaPlayer PlayingPlayer;
     private Image _bufferedSliderImage;
-    bool first = false;
-    bool Check=false;
+    bool hasSeeked = false;
+    bool isPressed=false;
     float D_x=0;
 
     void Start()
@@ -56,8 +56,8 @@ public class MoiveBar_Ctrl : MonoBehaviour
     public void OnVideoSliderUp()
     {
         // Resets the flags so the next press can seek once by touch.
-        first = false;
-        Check = false;
+        hasSeeked = false;
+        isPressed = false;
         if (PlayingPlayer && _wasPlayingOnScrub)
         {
             PlayingPlayer.Control.Play();
@@ -66,7 +66,7 @@ public class MoiveBar_Ctrl : MonoBehaviour
     }
     public void OnVideoSliderFirstClick()
     {
-        Check = true;
+        isPressed = true;
     }
 
     void Update()
@@ -96,8 +96,8 @@ public class MoiveBar_Ctrl : MonoBehaviour
                                 if (PlayingPlayer.Control.GetBufferedTimeRangeCount() > 0)
                                 {
                                     PlayingPlayer.Control.GetBufferedTimeRange(0, ref bufferStart, ref bufferEnd);
-                                    bufferStart = (float)bufferStart / (PlayingPlayer.Info.GetDurationMs());
-                                    bufferEnd = (float)bufferEnd / (PlayingPlayer.Info.GetDurationMs());
+                                    bufferStart = bufferStart / PlayingPlayer.Info.GetDurationMs();
+                                    bufferEnd = bufferEnd / PlayingPlayer.Info.GetDurationMs();
                                 }
                             }
                             Vector2 anchoredMin = Vector2.zero;
@@ -126,7 +126,7 @@ public class MoiveBar_Ctrl : MonoBehaviour
     /// </summary>
     private void OnTriggerStay2D(Collider2D collision)
     {
-        if (collision.gameObject.tag == "TouchPoint" && !first && Check)
+        if (collision.gameObject.tag == "TouchPoint" && !hasSeeked && isPressed)
         {
             // The horizontal offset, doubled, is scaled by 676. Negative offsets map to 0.5..1 and
             // positive ones map to 0..0.5.
@@ -144,7 +144,7 @@ public class MoiveBar_Ctrl : MonoBehaviour
                 PlayingPlayer.Control.Seek(t * PlayingPlayer.Info.GetDurationMs());
             }
 
-            first = true;
+            hasSeeked = true;
         }
     }
 }
