@@ -126,7 +126,7 @@ public class GroupCtrl : MonoBehaviour
                 {
                     D_Info.J_Info[i] = new JsonInfo();
                 }
-                s = MqttHelper.instance.list.Datas[i].medias.Count;
+                s = mqtt.list.Datas[i].medias.Count;
                 D_Info.J_Info[i].Main = mqtt.list.Datas[i].Main;
                 for (int j = 0; j < s; j++)
                 {

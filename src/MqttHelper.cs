@@ -62,7 +62,7 @@ public class MqttHelper : MonoBehaviour
             if (isInvoke_Mode)
             {
                 //mode 0= one
-                //mode 1=four
+                //mode 1=three
                 Debug.Log(data_Mode);
                 // StartCoroutine runs up to the first yield at once, so list_Mode is already set when
                 // it is checked below.
